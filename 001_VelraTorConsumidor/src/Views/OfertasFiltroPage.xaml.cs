@@ -1,0 +1,18 @@
+using VelraTor.Core.Helpers;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace VelraTor.Consumidor.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class OfertasFiltroPage : ContentPage
+    {
+        /// <summary>
+        /// Only loads the compiled XAML; this page has no code-behind logic.
+        /// </summary>
+        public OfertasFiltroPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

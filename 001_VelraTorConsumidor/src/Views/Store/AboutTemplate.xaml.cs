@@ -1,0 +1,19 @@
+using Plugin.Iconize;
+using VelraTor.Consumidor.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace VelraTor.Consumidor.Views.Store
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class AboutTemplate : ContentView
+    {
+        /// <summary>
+        /// Only loads the compiled XAML; this view has no code-behind logic.
+        /// </summary>
+        public AboutTemplate()
+        {
+            InitializeComponent();
+        }
+    }
+}
