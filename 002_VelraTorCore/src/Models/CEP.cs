@@ -1,0 +1,9 @@
+namespace VelraTor.Core.Models
+{
+    /// <summary>
+    /// Named only by a service interface that the consumer app does not call.
+    /// </summary>
+    public class CEP
+    {
+    }
+}

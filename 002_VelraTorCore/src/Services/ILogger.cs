@@ -1,0 +1,7 @@
+namespace VelraTor.Core.Services
+{
+    public interface ILogger
+    {
+        void WriteLine(string message);
+    }
+}
