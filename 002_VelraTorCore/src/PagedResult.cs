@@ -14,8 +14,10 @@ namespace VelraTor.Core
         [JsonProperty("last_page")]
         public int LastPage { get; set; }
 
+        [JsonProperty("total")]
         public int Total { get; set; }
 
+        [JsonProperty("data")]
         public IList<T> Data { get; set; } = new List<T>();
     }
 }
