@@ -17,8 +17,8 @@ using System.Threading.Tasks;
 using VelraTor.Consumidor.Events;
 using VelraTor.Core.Models;
 using VelraTor.Core.Services;
-using VelraTor.Core.ViewModels;
-using VelraTor.Core.Views;
+using VelraTor.Consumidor.ViewModels;
+using VelraTor.Consumidor.Views;
 using Xamarin.Forms;
 
 namespace VelraTor.Consumidor
@@ -54,7 +54,10 @@ namespace VelraTor.Consumidor
         protected override void OnInitialized()
         {
             InitializeComponent();
+            _eventAggregator = Container.Resolve<IEventAggregator>();
             RegisterGlobalEvents();
+
+            _userAccessToken = SettingsManager.Get("access_token");
 
             if (IsLoggedIn)
             {
@@ -202,9 +205,13 @@ namespace VelraTor.Consumidor
             }
         }
 
-        public class MyLogger : ILoggerFacade
+        public class MyLogger : ILoggerFacade, ILogger
         {
             public void Log(string message, Category category, Priority priority)
+            {
+            }
+
+            public void WriteLine(string message)
             {
             }
         }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using Plugin.Geolocator.Abstractions;
 using Prism.Events;
 using VelraTor.Core.Models;
 
@@ -13,4 +15,15 @@ namespace VelraTor.Consumidor.Events
     public class LoginInvalido : PubSubEvent { }
     public class BottomMenuChanged : PubSubEvent<string> { }
     public class CadastroPageDestroyed : PubSubEvent { }
+    public class DadosPessoaisPageDestroyed : PubSubEvent { }
+    public class UserNotificationCountUpdated : PubSubEvent<int> { }
+    /// <summary>
+    /// A push notification's data pairs.
+    /// </summary>
+    public class NewUserNotification : PubSubEvent<IDictionary<string, string>> { }
+    /// <summary>
+    /// Null when the reverse lookup found no address.
+    /// </summary>
+    public class UserAddressDiscovered : PubSubEvent<Address> { }
+    public class EnderecoLojaCarregado : PubSubEvent<Empresa> { }
 }

@@ -109,7 +109,7 @@ namespace VelraTor.Consumidor.ViewModels
 
             try
             {
-                await _userService.Cadastrar(Nome, Sobrenome, Email, Senha, Core.Services.UserType.Consumer);
+                await _userService.Cadastrar(Nome, Sobrenome, Email, Senha, Core.Services.UserType.User);
                 await GetToken();
 
                 // The confirmation page receives the name, surname and email as query parameters

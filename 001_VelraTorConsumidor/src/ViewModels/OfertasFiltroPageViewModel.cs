@@ -111,10 +111,10 @@ namespace VelraTor.Consumidor.ViewModels
 		}
 
 		private void ExecuteReset(){
-			// Restores the defaults of 50 km and best offers. Going through ExecuteSort keeps the
+			// Restores the defaults of 50 km and closest first. Going through ExecuteSort keeps the
 			// three icon states in step with OrderBy.
 			Distance = 50;
-			ExecuteSort(((int)OfertaSearchOrder.BestOffers).ToString());
+			ExecuteSort(((int)OfertaSearchOrder.Closest).ToString());
 		}
 		#endregion
 
@@ -127,21 +127,21 @@ namespace VelraTor.Consumidor.ViewModels
 
 			switch (SearchParams.OrderBy)
 			{
-				case OfertaSearchOrder.BestOffers:
+				case OfertaSearchOrder.Closest:
 					RecentState = "ico_filter_closest_on.png";
 					LowestFirstState = "ico_filter_lowest.png";
 					HighestFirstState = "ico_filter_highest.png";
 					break;
 
-				case OfertaSearchOrder.CheapFirst:
-					SearchParams.OrderBy = OfertaSearchOrder.CheapFirst;
+				case OfertaSearchOrder.LowestPrice:
+					SearchParams.OrderBy = OfertaSearchOrder.LowestPrice;
 
 					RecentState = "ico_filter_closest.png";
 					LowestFirstState = "ico_filter_lowest_on.png";
 					HighestFirstState = "ico_filter_highest.png";
 					break;
 
-				case OfertaSearchOrder.ExpensiveFirst:
+				case OfertaSearchOrder.HighestPrice:
 					RecentState = "ico_filter_closest.png";
 					LowestFirstState = "ico_filter_lowest.png";
 					HighestFirstState = "ico_filter_highest_on.png";

@@ -202,7 +202,7 @@ namespace VelraTor.Consumidor.ViewModels
                         break;
 
                     case UserLocationService.LocationResultEnum.PermissionDenied:
-                    case UserLocationService.LocationResultEnum.LocationDisabled:
+                    case UserLocationService.LocationResultEnum.GeolocationDisabled:
                         Logger.Log("Localização não obtida", Category.Info, Priority.None);
                         break;
                 }

@@ -1,4 +1,3 @@
-using VelraTor.Core.Helpers;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,7 +1,6 @@
 using System;
 using Prism.Commands;
 using VelraTor.Consumidor.ViewModels;
-using VelraTor.Core.Helpers;
 using VelraTor.Core.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -15,10 +15,11 @@ namespace VelraTor.Consumidor.Views.Store
 
         public StoreTabTemplateSelector()
         {
-            Tab1Template = new DataTemplate(typeof(OfertaListItemTemplate));
-            Tab2Template = new DataTemplate(typeof(OfertaListItemTemplate));
-            Tab3Template = new DataTemplate(typeof(AboutTemplate));
-            Tab4Template = new DataTemplate(typeof(LocationTemplate));
+            // A ListView needs cells, so each row view is wrapped in a ViewCell.
+            Tab1Template = new DataTemplate(() => new ViewCell { View = new OfertaListItemTemplate() });
+            Tab2Template = new DataTemplate(() => new ViewCell { View = new FollowerListItemTemplate() });
+            Tab3Template = new DataTemplate(() => new ViewCell { View = new AboutTemplate() });
+            Tab4Template = new DataTemplate(() => new ViewCell { View = new LocationTemplate() });
         }
 
         protected override DataTemplate OnSelectTemplate(object item, BindableObject container)

@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace VelraTor.Consumidor.Controls
+{
+    /// <summary>
+    /// Page whose content the platform keeps above the on-screen keyboard.
+    /// </summary>
+    public class KbPage : ContentPage
+    {
+    }
+}
