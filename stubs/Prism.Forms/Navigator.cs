@@ -98,6 +98,7 @@ namespace Prism.Navigation
                 await main.Navigation.PushModalAsync(root, animated);
             }
 
+            await ShownAsync();
             foreach (var page in created) NavigatedTo(page, parameters);
         }
 
@@ -152,8 +153,15 @@ namespace Prism.Navigation
 
             app.MainPage = root;
             foreach (var page in gone) Destroy(page);
+            await ShownAsync();
             foreach (var page in created) NavigatedTo(page, parameters);
         }
+
+        /// <summary>
+        /// As on a phone, the platform shows the new pages (their Appearing runs) before their view
+        /// models hear OnNavigatedTo: the rest of the move waits for the main thread's next turn.
+        /// </summary>
+        private static async Task ShownAsync() => await Task.Yield();
 
         private async Task PopAsync(Page gone, INavigationParameters parameters, Func<Task<Page>> pop)
         {

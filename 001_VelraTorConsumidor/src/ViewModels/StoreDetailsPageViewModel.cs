@@ -154,16 +154,17 @@ namespace VelraTor.Consumidor.ViewModels
             // most one subscription.
             OnTabChanged -= StoreDetailsPageViewModel_OnTabChanged;
 
-            // "isBack" and "preferidas" go to the page being navigated to, which is usually the
-            // previous one.
+            // "isBack" and "fav" go to the page being navigated to, which is usually the previous
+            // one.
             if (!_navForward) parameters.Add("isBack", true);
-            if (Preferidas) parameters.Add("preferidas", true);
+            if (Preferidas) parameters.Add("fav", true);
         }
 
         public async void OnNavigatedTo(INavigationParameters parameters)
         {
             _navForward = false;
-            Preferidas = parameters.ContainsKey("preferidas");
+            // The store list sends "fav" (true for the favourites list).
+            Preferidas = parameters.GetValue<bool>("fav");
             // The tab arrives as a string and defaults to "1", the offers tab.
             var tabIndex = parameters.ContainsKey("tab") ? parameters["tab"].ToString() : "1";
             _storeId = Convert.ToInt32(parameters["storeId"]);
