@@ -72,15 +72,14 @@ namespace VelraTor.Consumidor
         }
 
         /// <summary>
-        /// Adds "Authorization: Bearer TOKEN" while an access token is stored, unless the request
-        /// already carries its own Authorization.
+        /// Adds "Authorization: Bearer TOKEN" to each request while an access token is stored.
         /// </summary>
         private class AccessTokenHandler : DelegatingHandler
         {
             protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
             {
                 string token = SettingsManager.Get("access_token");
-                if (!string.IsNullOrEmpty(token) && request.Headers.Authorization == null)
+                if (!string.IsNullOrEmpty(token))
                 {
                     request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
                 }
