@@ -151,15 +151,17 @@ namespace Prism.Navigation
                 gone.Add(old);
             }
 
+            // A new MainPage is drawn on the platform's next turn, after its view models heard
+            // OnNavigatedTo; a pushed or modal page has appeared before (see ShownAsync).
             app.MainPage = root;
             foreach (var page in gone) Destroy(page);
-            await ShownAsync();
             foreach (var page in created) NavigatedTo(page, parameters);
         }
 
         /// <summary>
-        /// As on a phone, the platform shows the new pages (their Appearing runs) before their view
-        /// models hear OnNavigatedTo: the rest of the move waits for the main thread's next turn.
+        /// As on a phone, a push or modal ends once the platform has shown the page (its Appearing
+        /// ran), and only then do the view models hear OnNavigatedTo: the rest of the move waits for
+        /// the main thread's next turn.
         /// </summary>
         private static async Task ShownAsync() => await Task.Yield();
 

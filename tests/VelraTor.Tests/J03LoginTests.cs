@@ -22,5 +22,21 @@ namespace VelraTor.Tests
             Assert.True(Server.Data.Tokens.ContainsKey(SettingsManager.Get(SettingsKey.AccessToken)));
             Assert.Equal(DemoNoServidor.Name, Phone.OnMain(() => ((MainMasterDetailPageViewModel)((MainMasterDetailPage)Phone.App.MainPage).BindingContext).NomeUsuario));
         }
+
+        [Fact]
+        public void J03_WrongPassword_Alerts_StaysOnLogin_AndCloseGoesBack()
+        {
+            Abrir();
+            Do("tap Entrar");
+            Do("type txtEmail " + Demo);
+            Do("type txtSenha errada");
+            Do("tap Entrar");
+
+            Alertou("Usuário e/ou senha inválidos");
+            Em<LoginPage>();
+            Assert.Null(SettingsManager.Get(SettingsKey.AccessToken));
+            Do("tap Fechar");
+            Em<HomePage>();
+        }
     }
 }

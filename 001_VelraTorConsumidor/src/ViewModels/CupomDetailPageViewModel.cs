@@ -140,7 +140,8 @@ namespace VelraTor.Consumidor.ViewModels
                 return;
             }
                 
-            if (parameters.ContainsKey("filter"))
+            // Only the coupon list's tab: the offer page sends its search criteria under "filter" too.
+            if (parameters["filter"] is string)
             {
                 _listFilter = parameters["filter"].ToString();
             }

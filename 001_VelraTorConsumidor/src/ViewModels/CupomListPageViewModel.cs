@@ -266,8 +266,9 @@ namespace VelraTor.Consumidor.ViewModels
 
         public async void OnNavigatedTo(INavigationParameters parameters)
         {
-            // A filter passed in replaces the current tab before the reload.
-            if (parameters.ContainsKey("filter"))
+            // A filter passed in replaces the current tab before the reload; the offer pages send
+            // their search criteria under the same key, which is no tab.
+            if (parameters["filter"] is string)
             {
                 _filter = parameters["filter"].ToString();
             }

@@ -36,8 +36,8 @@ namespace VelraTor.Consumidor.ViewModels
 		/// </summary>
 		private bool _liking = false;
 		/// <summary>
-		/// Cleared when the last page is reached. It is set back to true only when returning from
-		/// the filter screen.
+		/// Cleared when the last page is reached. It is set back to true by a refresh and when
+		/// returning from the filter screen.
 		/// </summary>
 		private bool _canLoadMore = true;
 
@@ -182,6 +182,7 @@ namespace VelraTor.Consumidor.ViewModels
 			{
 				// Refresh always restarts at page 1, so the next load-more asks for page 2.
 				SearchParams.Page = 1;
+				_canLoadMore = true;
 
 				var resultado = await _ofertaService
 					.CarregarPaginado(SearchParams);
@@ -376,7 +377,8 @@ namespace VelraTor.Consumidor.ViewModels
 				SearchParams.Search = Title = parameters.GetValue<string>("search");
 			}
 			// se for do filtro, só executa a busca se receber os dados
-			else if (parameters.ContainsKey("filter"))
+			// (the coupon page also sends a "filter": its list tab, a string, not meant here)
+			else if (parameters.ContainsKey("filter") && parameters["filter"] is OfertaSearchParam or null)
 			{
 				// Back from the filter: the cache may be cleared again, and paging restarts for
 				// the new result set.

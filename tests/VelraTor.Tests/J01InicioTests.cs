@@ -1,0 +1,36 @@
+using VelraTor.Consumidor;
+using VelraTor.Consumidor.Views;
+using Xunit;
+
+namespace VelraTor.Tests
+{
+    public class J01InicioTests : PhoneTest
+    {
+        [Fact]
+        public void J01_SignedOut_ShowsHomePageWithFourSlides_AndTheCarouselMoves()
+        {
+            Abrir();
+
+            Em<HomePage>();
+            Mostra("carousel Slides 1/4: Todas as lojas ao seu redor");
+            Mostra("carousel Slides 2/4: Todos os produtos que você procura!");
+            Mostra("[Cadastre-se]");
+        }
+
+        [Fact]
+        public void J01_StoredToken_OpensOffers_OrNotificationsFromAPush_AndSendsUnreadCountAndPushToken()
+        {
+            Abrir(Demo);
+
+            Em<OfertasPage>();
+            Mostra("Café espresso duplo");
+            Assert.True(Phone.WaitUntil(() => DemoNoServidor.PushToken == "phone-push-token"));
+            Do("tap menu");
+            Mostra("Notificações | 2");
+
+            Abrir(Demo, () => App.NotificationOpened = true);
+            Em<NotificacoesPage>();
+            Mostra("Carla comentou em Café espresso duplo");
+        }
+    }
+}

@@ -1,0 +1,66 @@
+using System.Linq;
+using VelraTor.Api;
+using VelraTor.Consumidor.Views;
+using Xamarin.Forms;
+using Xamarin.Forms.Maps;
+using Xunit;
+
+namespace VelraTor.Tests
+{
+    public class J15LojaTests : PhoneTest
+    {
+        [Fact]
+        public void J15_StorePage_HeaderFollowShare_AndItsOffersFollowersAboutAndLocationTabs()
+        {
+            Abrir(Demo);
+            Do("tap md-store");
+            Do("tap Bazar Batel");
+            Em<StoreDetailsPage>();
+            Mostra("8 ofertas");
+            Mostra("2 seguidores");
+            Do("tap Seguir");
+            Mostra("[Seguindo]");
+            Assert.True(Server.Data.Segue(1, 2));
+            Do("tap Compartilhar");
+            Assert.Contains(Phone.Log, l => l.StartsWith("share: ") && l.Contains("Bazar Batel") && l.Contains("/loja/2/"));
+
+            Do("tap 2 curtidas"); // Tênis de corrida
+            Mostra("[3 curtidas]");
+            Assert.Contains(Server.Data.Curtidas, c => c.UsuarioId == 1 && c.OfertaId == 12);
+            Do("tap Tênis de corrida");
+            Em<OfertaDetailPage>();
+            Do("back");
+
+            Do("tap Seguidores");
+            Mostra("3 seguidores");
+            Mostra("· Ana Souza");
+            Do("tap Sobre");
+            Mostra("Roupas, calçados e acessórios para toda a família.");
+            Do("tap Localização");
+            Mostra("Avenida do Batel, 1550");
+            Do("tap Ver no mapa");
+            var pagina = Em<MapaPage>();
+            var mapa = Phone.OnMain(() => pagina.FindByName<Map>("Mapa"));
+            var loja = Server.Data.Empresa(2);
+            var pin = Assert.Single(mapa.Pins);
+            Assert.Equal(("Bazar Batel", loja.Latitude.Value, loja.Longitude.Value), (pin.Label, pin.Position.Latitude, pin.Position.Longitude));
+            Assert.Equal(pin.Position, mapa.VisibleRegion.Center);
+        }
+
+        [Fact]
+        public void J15_FollowerCounter_999_Then1_5K_Then1_5M()
+        {
+            Abrir(Demo);
+            Do("tap md-store");
+            foreach (var (seguidores, texto) in new[] { (999, "999 seguidores"), (1500, "1.5K seguidores"), (1500000, "1.5M seguidores") })
+            {
+                Server.Data.Seguindo.RemoveAll(s => s.EmpresaId == 4);
+                Server.Data.Seguindo.AddRange(Enumerable.Range(100, seguidores).Select(u => new Seguimento { UsuarioId = u, EmpresaId = 4 }));
+                Do("tap Ótica Campos Gerais");
+                Em<StoreDetailsPage>();
+                Mostra(texto);
+                Do("back");
+            }
+        }
+    }
+}
