@@ -2,7 +2,8 @@
 # Stands in for installing and opening the app on a phone: builds, starts the server's stand-in
 # (stubs/Api) on 127.0.0.1:5080 (API_PORT changes it) in the background, runs the phone's stand-in
 # (stubs/Device) against it reading commands from standard input, and stops the server when the
-# phone quits. The server's output goes to $TMPDIR/velrator-api.log.
+# phone quits. The server's output goes to $TMPDIR/velrator-api.log. Both inherit the environment:
+# the server's API_TOKEN_SECONDS, the phone's DEVICE_* settings.
 set -euo pipefail
 cd "$(dirname "$0")/.."
 port="${API_PORT:-5080}"

@@ -16,7 +16,9 @@ public sealed class ApiServer : IAsyncDisposable
 {
     private const int PorPagina = 10;
     private const int DiasCupom = 7;
-    private static readonly TimeSpan DuracaoToken = TimeSpan.FromDays(30);
+    /// <summary>How long a new token lasts: API_TOKEN_SECONDS (environment) seconds, else 30 days.</summary>
+    private static TimeSpan DuracaoToken => int.TryParse(Environment.GetEnvironmentVariable("API_TOKEN_SECONDS"), out var s)
+        ? TimeSpan.FromSeconds(s) : TimeSpan.FromDays(30);
     private static readonly JsonSerializerSettings Formato = new() { NullValueHandling = NullValueHandling.Ignore };
 
     private readonly WebApplication _app;

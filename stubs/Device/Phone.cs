@@ -1,8 +1,10 @@
 // Stands in for the Android phone that ran the app: starts App on the headless platform, keeps the
 // page on top appearing, answers alerts and action sheets, delivers pushes and Facebook answers,
-// and takes a person's commands (standard input) or a test's (in-process), one line each.
+// closes and reopens it, and takes a person's commands (standard input) or a test's (in-process),
+// one line each. It is set to Portuguese (Brazil), as the app's users' phones are.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -22,7 +24,8 @@ namespace VelraTor.Device
     public sealed class Phone
     {
         public const string Commands = "tap TEXT | type NAME TEXT | search NAME | scroll [NAME] | refresh [NAME] | back | " +
-            "choose TEXT | screen | push key=value ... | facebook ID EMAIL|- FIRST LAST [PHOTO_URL] | facebook-error TEXT | quit";
+            "choose TEXT | screen | push key=value ... | facebook ID EMAIL|- FIRST LAST [PHOTO_URL] | facebook-error TEXT | " +
+            "restart [notification] | resume | quit";
 
         // How long the app must do nothing (no main-thread work, no HTTP request) to count as quiet.
         public static TimeSpan Quiet = TimeSpan.FromMilliseconds(300);
@@ -56,9 +59,8 @@ namespace VelraTor.Device
         // The page on top (PageUtilities.GetCurrentPage of MainPage).
         public Page Top => OnMain(() => Application.Current?.MainPage is Page main ? PageUtilities.GetCurrentPage(main) : null);
 
-        // Starts the app afresh: Config.API_URL = apiUrl (when given), an empty settings store holding a
-        // push token, App's static hooks cleared, beforeApp (on the main thread, e.g. to store an
-        // access token), new App, SendStart; returns once the app is quiet. echo prints to standard output.
+        // Starts the app afresh: Config.API_URL = apiUrl (when given), an empty settings store, then
+        // Launch; returns once the app is quiet. echo prints to standard output.
         public static Phone Start(string apiUrl, Action beforeApp = null, bool echo = false)
         {
             lock (Gate) if (_main == null) Boot();
@@ -71,16 +73,9 @@ namespace VelraTor.Device
                     try { old._top?.SendDisappearing(); } catch (Exception e) { old.Error(e); }
                 }
                 Current = phone;
-                Application.ClearCurrent();
                 SettingsManager.ClearForLogout();
-                App.NotificationOpened = false;
-                App.PostSuccessFacebookAction = null;
-                App.PostErrorFacebookAction = null;
                 if (!string.IsNullOrEmpty(apiUrl)) Config.API_URL = apiUrl;
-                SettingsManager.Set(SettingsKey.PushToken, "phone-push-token"); // the platform's push registration
-                beforeApp?.Invoke();
-                phone.App = new App(new PhoneInitializer());
-                phone.App.SendStart();
+                phone.Launch(false, beforeApp);
                 return 0;
             });
             phone.WaitQuiet();
@@ -88,8 +83,35 @@ namespace VelraTor.Device
             return phone;
         }
 
+        // Opens the app as at every launch: the push token stored, App's static hooks cleared,
+        // NotificationOpened (opened from a tapped push), beforeApp (e.g. to store an access token), new App, SendStart.
+        private void Launch(bool notification, Action beforeApp)
+        {
+            Application.ClearCurrent();
+            App.NotificationOpened = notification;
+            App.PostSuccessFacebookAction = null;
+            App.PostErrorFacebookAction = null;
+            SettingsManager.Set(SettingsKey.PushToken, "phone-push-token"); // the platform's push registration
+            beforeApp?.Invoke();
+            HasQuit = false;
+            App = new App(new PhoneInitializer());
+            App.SendStart();
+        }
+
+        // The app closed (sleeping, its page gone) and opened again over the same settings, as Android keeps them.
+        private void Restart(bool notification)
+        {
+            try { _top?.SendDisappearing(); } catch (Exception e) { Error(e); }
+            _top = null;
+            App.SendSleep();
+            Launch(notification, null);
+        }
+
         private static void Boot()
         {
+            var brasil = CultureInfo.GetCultureInfo("pt-BR"); // the app's users' phones: "R$ 4,00", "1,5K"
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = brasil;
+            CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = brasil;
             _stdout = Console.Out;
             Console.SetOut(new LogWriter(_stdout));
             HttpWatch.Install();
@@ -182,6 +204,13 @@ namespace VelraTor.Device
                     if (f.Length < 5) throw Miss("usage: facebook ID EMAIL|- FIRST LAST [PHOTO_URL]");
                     var fb = new FbData { Id = f[0], Email = f[1] == "-" ? null : f[1], FirstName = f[2], LastName = f[3], ProfileUrl = f[4], Token = "facebook-token" };
                     OnMain(() => (App.PostSuccessFacebookAction ?? throw Miss("the app waits for no Facebook sign-in"))(fb));
+                    break;
+                case "restart":
+                    if (rest != "" && rest != "notification") throw Miss("usage: restart [notification]");
+                    OnMain(() => Restart(rest == "notification"));
+                    break;
+                case "resume": // to the background and back
+                    OnMain(() => { App.SendSleep(); App.SendResume(); });
                     break;
                 case "facebook-error":
                     OnMain(() => (App.PostErrorFacebookAction ?? throw Miss("the app waits for no Facebook sign-in"))(rest));

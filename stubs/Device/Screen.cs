@@ -1,9 +1,10 @@
 // Stands in for the phone's screen and touch: reads the page on top as a person sees it (title,
-// texts, entries, buttons, list rows, toolbar) and finds what a tap or a typed text reaches.
+// texts, pictures, map pins, entries, buttons, list rows, toolbar) and finds what a tap or a typed text reaches.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using Xamarin.Forms;
@@ -146,6 +147,17 @@ namespace VelraTor.Device
                         : (w.Source as UrlWebViewSource)?.Url;
                     o.Add("web: " + (src?.Length > 200 ? src.Substring(0, 200) + "..." : src));
                     return;
+                case Image img when Picture(img) is string picture:
+                    if (tap == null) { o.Add(picture); return; }
+                    inner.Add(picture);
+                    break;
+                case Xamarin.Forms.Maps.Map map:
+                    foreach (var pin in map.Pins)
+                        o.Add(FormattableString.Invariant($"map pin \"{pin.Label}\" ({pin.Address}) at {pin.Position.Latitude},{pin.Position.Longitude}"));
+                    return;
+                case NControl.Abstractions.NControlView _: // a drawing (the unread dot): its name
+                    o.Add($"({NameOf(e) ?? "drawing"})");
+                    return;
                 case ActivityIndicator a:
                     if (a.IsRunning) o.Add("(loading)");
                     return;
@@ -164,8 +176,17 @@ namespace VelraTor.Device
             var label = string.Join(" ", inner);
             var enabled = ((VisualElement)e).IsEnabled;
             o.Add($"[{label}]{(enabled ? "" : " (disabled)")}");
+            if (inner.All(t => t.StartsWith("picture "))) inner.Add(ImageName(e)); // pictures alone: tapped by name too
             Target(inner.Append(label).ToArray(), enabled ? tap : () => { });
         }
+
+        // What an Image shows: "picture URI" or "picture FILE-NAME"; null for none (Iconize's icons, streams).
+        private static string Picture(Image img) => img.Source switch
+        {
+            UriImageSource { Uri: not null } u => "picture " + u.Uri.OriginalString,
+            FileImageSource f when !string.IsNullOrEmpty(f.File) => "picture " + Path.GetFileName(f.File),
+            _ => null
+        };
 
         private string ImageName(Element e)
         {

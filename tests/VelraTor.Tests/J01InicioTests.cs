@@ -12,8 +12,8 @@ namespace VelraTor.Tests
             Abrir();
 
             Em<HomePage>();
-            Mostra("carousel Slides 1/4: Todas as lojas ao seu redor");
-            Mostra("carousel Slides 2/4: Todos os produtos que você procura!");
+            Mostra("carousel Slides 1/4: picture Slide1.jpg | picture ico_mark.png | Todas as lojas ao seu redor");
+            Mostra("carousel Slides 2/4: picture Slide2.jpg | picture ico_gift.png | Todos os produtos que você procura!");
             Mostra("[Cadastre-se]");
         }
 

@@ -2,6 +2,7 @@ using System.Linq;
 using VelraTor.Consumidor;
 using VelraTor.Consumidor.ViewModels;
 using VelraTor.Consumidor.Views;
+using Xamarin.Forms;
 using Xunit;
 
 namespace VelraTor.Tests
@@ -24,7 +25,7 @@ namespace VelraTor.Tests
         });
 
         [Fact]
-        public void J02_SignUp_RegistersAndGreets_LinksOpenTerms_SeeOffersResetsToOffers()
+        public void J02_SignUp_RegistersAndGreets_LinksOpenTerms_SeeOffersResetsToOffers_SessionAsAfterSignIn()
         {
             Abrir();
             Do("tap Cadastre-se");
@@ -53,8 +54,20 @@ namespace VelraTor.Tests
             Do("tap Ver ofertas");
             Em<OfertasPage>();
             Mostra("Café espresso duplo");
-            Do("back");
-            Assert.True(Phone.HasQuit); // nothing left behind the offers page
+            // Nothing left behind the offers page.
+            Assert.Equal((1, 0), Phone.OnMain(() => (Phone.Top.Navigation.NavigationStack.Count, Application.Current.MainPage.Navigation.ModalStack.Count)));
+
+            // Signed in as after a sign-in: the name in the menu, the push token on the server,
+            // and saving "Meus dados" without a new e-mail keeps the session.
+            Do("tap menu");
+            Mostra("[Ana Maria Curitiba, PR Meus dados]");
+            Assert.True(Phone.WaitUntil(() => ana.PushToken == "phone-push-token"));
+            Do("tap Meus dados");
+            Do("type txtSobrenome Lima");
+            Do("tap Salvar");
+            Alertou("Dados atualizados com sucesso!");
+            Em<DadosPessoaisPage>();
+            Assert.Equal("Lima", ana.LastName);
         }
 
         [Fact]

@@ -19,7 +19,7 @@ namespace VelraTor.Tests
             Assert.Equal(("fb-42", "Nora", "https://fotos.example/nora.jpg"), (nora.FacebookId, nora.Name, nora.PhotoUrl));
             Assert.Equal(nora.Id, Server.Data.Tokens[SettingsManager.Get(SettingsKey.AccessToken)].UsuarioId);
             Do("tap menu");
-            Mostra("[Nora Curitiba, PR Meus dados]");
+            Mostra("[picture https://fotos.example/nora.jpg Nora Curitiba, PR Meus dados]");
         }
 
         [Fact]

@@ -13,7 +13,7 @@ namespace VelraTor.Tests
             Abrir(Demo);
             Em<OfertasPage>();
             Mostra("list ListView: 10 rows");
-            Mostra("· Café espresso duplo | Café Curitibano"); // the nearest store first
+            Mostra("· picture https://mellanex.example/img/o1a.jpg | Café espresso duplo | Café Curitibano"); // the nearest store first
 
             Do("scroll");
             Mostra("list ListView: 20 rows");
@@ -21,7 +21,7 @@ namespace VelraTor.Tests
             Server.Data.Oferta(1).Titulo = "Café espresso triplo";
             Do("refresh");
             Mostra("list ListView: 10 rows");
-            Mostra("· Café espresso triplo | Café Curitibano");
+            Mostra("o1a.jpg | Café espresso triplo | Café Curitibano");
         }
 
         [Fact]

@@ -6,8 +6,8 @@ namespace VelraTor.Tests
 {
     public class J07BuscaFiltroTests : PhoneTest
     {
-        /// <summary>The offers list starts with this offer.</summary>
-        private void Primeira(string titulo) => Mostra("rows" + Environment.NewLine + "  · " + titulo);
+        /// <summary>The offers list starts with this offer (its picture, then its title).</summary>
+        private void Primeira(string oferta) => Mostra("rows" + Environment.NewLine + "  · picture https://mellanex.example/img/" + oferta);
 
         [Fact]
         public void J07_SearchNarrowsAndClearingRestores_FilterApplyReloadsFromPageOne()
@@ -17,7 +17,7 @@ namespace VelraTor.Tests
             Do("type searchBar queijo");
             Do("search searchBar");
             Mostra("list ListView: 3 rows");
-            Mostra("· Queijo colonial (kg)");
+            Mostra("o19a.jpg | Queijo colonial (kg)");
             Do("type searchBar");
             Mostra("list ListView: 10 rows");
 
@@ -30,14 +30,14 @@ namespace VelraTor.Tests
             Do("tap Aplicar");
             Em<OfertasPage>();
             Mostra("list ListView: 10 rows");
-            Primeira("Tênis de corrida");
+            Primeira("o12a.jpg | Tênis de corrida");
 
             Do("tap Filtrar");
             Do("type slider 1");
             Do("tap Menor preço");
             Do("tap Aplicar");
             Mostra("list ListView: 9 rows"); // only the café is within 1 km
-            Primeira("Café espresso duplo");
+            Primeira("o1a.jpg | Café espresso duplo");
         }
 
         [Fact]
@@ -57,7 +57,7 @@ namespace VelraTor.Tests
             Em<OfertasPage>();
             Mostra("list ListView: 20 rows");
             Do("refresh");
-            Primeira("Café espresso duplo"); // closest first again
+            Primeira("o1a.jpg | Café espresso duplo"); // closest first again
         }
     }
 }

@@ -28,7 +28,7 @@ namespace VelraTor.Tests
         }
 
         [Fact]
-        public void J10_FromTheCouponLinkAndANotification_EmptyListShowsItsState()
+        public void J10_FromTheCouponLinkAndANotification_EmptyListShowsItsStateUntilTheFirstComment()
         {
             Abrir(Demo);
             Do("tap Cappuccino cremoso");
@@ -38,6 +38,10 @@ namespace VelraTor.Tests
             Em<ComentariosPage>();
             Mostra("Nenhum comentário ainda. Seja o primeiro a comentar!");
             Mostra("list -: 0 rows");
+            Do("type txtMensagem Primeiro!");
+            Do("tap Enviar");
+            Mostra("list -: 1 rows");
+            Assert.DoesNotContain("Nenhum comentário ainda", Phone.Screen());
 
             Do("tap menu");
             Do("tap Notificações");

@@ -18,7 +18,7 @@ namespace VelraTor.Tests
             Do("tap menu");
             Do("tap Minha Economia");
             Em<EconomiaPage>();
-            Mostra("R$ 104");
+            Mostra("R$ 104,00"); // pt-BR, as every price
         }
     }
 }

@@ -19,7 +19,7 @@ namespace VelraTor.Tests
             var lojas = Do("screen");
             Assert.Contains("list -: 10 rows", lojas);
             // By name Bazar Batel would come first; by distance from the phone Café Curitibano does.
-            Assert.Contains("  · Café Curitibano | 4 seguidores | 9 ofertas | [Seguindo]\n  · Bazar Batel", lojas.Replace("\r", ""));
+            Assert.Contains("loja1.png | Café Curitibano | 4 seguidores | 9 ofertas | [Seguindo]\n  · picture https://mellanex.example/img/loja2.png | Bazar Batel", lojas.Replace("\r", ""));
             Assert.DoesNotContain("Loja Paulista 1 ", lojas);
             Assert.Contains("list -: 12 rows", lojas = Do("scroll"));
             Assert.Contains("Loja Paulista 1 ", lojas); // the farthest
@@ -31,10 +31,10 @@ namespace VelraTor.Tests
             Assert.True(Server.Data.Segue(1, 2));
             Assert.False(Server.Data.Segue(1, 1));
 
-            Assert.Contains("list -: 1 rows\n  · Bazar Batel | 3 seguidores", Do("tap md-playlist-add-check").Replace("\r", ""));
+            Assert.Contains("list -: 1 rows\n  · picture https://mellanex.example/img/loja2.png | Bazar Batel | 3 seguidores", Do("tap md-playlist-add-check").Replace("\r", ""));
             Do("tap Bazar Batel");
             Em<StoreDetailsPage>();
-            Assert.Contains("== StoreListPage \"Lojas preferidas\" ==\nlist -: 1 rows\n  · Bazar Batel", Do("back").Replace("\r", ""));
+            Assert.Contains("== StoreListPage \"Lojas preferidas\" ==\nlist -: 1 rows\n  · picture https://mellanex.example/img/loja2.png | Bazar Batel", Do("back").Replace("\r", ""));
         }
     }
 }

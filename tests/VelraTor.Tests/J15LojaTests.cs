@@ -33,7 +33,7 @@ namespace VelraTor.Tests
 
             Do("tap Seguidores");
             Mostra("3 seguidores");
-            Mostra("· Ana Souza");
+            Mostra("· picture https://mellanex.example/img/u1.jpg | Ana Souza");
             Do("tap Sobre");
             Mostra("Roupas, calçados e acessórios para toda a família.");
             Do("tap Localização");
@@ -48,11 +48,28 @@ namespace VelraTor.Tests
         }
 
         [Fact]
-        public void J15_FollowerCounter_999_Then1_5K_Then1_5M()
+        public void J15_PullToRefresh_ReloadsTheTab_AndLeavesTheOtherTabsWorking()
         {
             Abrir(Demo);
             Do("tap md-store");
-            foreach (var (seguidores, texto) in new[] { (999, "999 seguidores"), (1500, "1.5K seguidores"), (1500000, "1.5M seguidores") })
+            Do("tap Bazar Batel");
+            Em<StoreDetailsPage>();
+            Do("refresh");
+            Mostra("list ListView: 8 rows\n".Replace("\n", System.Environment.NewLine));
+            Do("tap Seguidores");
+            Mostra("list ListView: 2 rows");
+            Server.Data.Seguindo.Add(new Seguimento { UsuarioId = 1, EmpresaId = 2 });
+            Do("refresh");
+            Mostra("3 seguidores");
+            Mostra("list ListView: 3 rows\n".Replace("\n", System.Environment.NewLine));
+        }
+
+        [Fact]
+        public void J15_FollowerCounter_999_Then1_5K_Then1_5M_InPtBR()
+        {
+            Abrir(Demo);
+            Do("tap md-store");
+            foreach (var (seguidores, texto) in new[] { (999, "999 seguidores"), (1500, "1,5K seguidores"), (1500000, "1,5M seguidores") })
             {
                 Server.Data.Seguindo.RemoveAll(s => s.EmpresaId == 4);
                 Server.Data.Seguindo.AddRange(Enumerable.Range(100, seguidores).Select(u => new Seguimento { UsuarioId = u, EmpresaId = 4 }));

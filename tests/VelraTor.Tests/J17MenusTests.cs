@@ -12,7 +12,7 @@ namespace VelraTor.Tests
             const string foto = "https://mellanex.example/img/u1.jpg";
             Abrir(Demo, () => { SettingsManager.Set(SettingsKey.NomeUsuario, "Ana"); SettingsManager.Set(SettingsKey.FotoUsuario, foto); }); // as the sign-in left them
             var menu = Do("tap menu");
-            Assert.Contains("[Ana Curitiba, PR Meus dados]", menu);
+            Assert.Contains($"[picture {foto} Ana Curitiba, PR Meus dados]", menu);
             Assert.Contains("· Notificações | 2", menu);
             Assert.Equal(foto, Phone.OnMain(() => ((MainMasterDetailPageViewModel)Phone.App.MainPage.BindingContext).FotoUsuario));
             Do("back"); // closes the menu

@@ -161,8 +161,9 @@ namespace VelraTor.Consumidor.ViewModels
         }
 
         /// <summary>
-        /// The access token is stored only when the response carries no error. A failed token
-        /// request does not throw, so registration still moves on to the confirmation page.
+        /// The access token is stored, and LoginEfetuado published, only when the response carries
+        /// no error. A failed token request does not throw, so registration still moves on to the
+        /// confirmation page.
         /// </summary>
         async Task GetToken()
         {
@@ -171,6 +172,14 @@ namespace VelraTor.Consumidor.ViewModels
             if (token.Error == null)
             {
                 SettingsManager.Set("access_token", token.AccessToken);
+
+                // Como nos outros logins: o App guarda o nome e o e-mail, envia o token de push e
+                // conta as notificações.
+                _eventAggregator.GetEvent<LoginEfetuado>().Publish(new Core.Models.User()
+                {
+                    Name = Nome,
+                    Email = Email
+                });
             }
         }
 

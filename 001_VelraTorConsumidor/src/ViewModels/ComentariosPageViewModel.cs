@@ -98,7 +98,8 @@ namespace VelraTor.Consumidor.ViewModels
                 Items.Clear();                
                 Items.AddRange(result.Item2);
 
-                // Drives the empty-state view. It is recomputed only on refresh, not on load-more.
+                // Drives the empty-state view. It is recomputed on refresh, and a sent comment
+                // clears it.
                 EmptyList = !Items.Any();                
             }
             catch (Exception ex)
@@ -161,6 +162,7 @@ namespace VelraTor.Consumidor.ViewModels
 
                 Mensagem = string.Empty;
                 Items.Insert(0, result);
+                EmptyList = false;
             }
             catch (Exception ex)
             {

@@ -254,6 +254,7 @@ namespace VelraTor.Consumidor.ViewModels
                     break;
 
             }
+            RaisePropertyChanged(nameof(RefreshCommand));
             RefreshCommand.Execute();
         }
 
