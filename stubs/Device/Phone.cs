@@ -170,7 +170,8 @@ namespace VelraTor.Device
                 case "screen": break;
                 case "quit": QuitNow(); return "";
                 case "choose": _choice = rest; break;
-                case "tap":
+                case "tap": // as a person, waits a while (5 s) for it to show
+                    WaitUntil(() => Read().FindTap(rest) != null, TimeSpan.FromSeconds(5));
                     OnMain(() => (Read().FindTap(rest) ?? throw Miss($"nothing on the screen shows \"{rest}\""))());
                     break;
                 case "type":

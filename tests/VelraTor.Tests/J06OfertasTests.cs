@@ -28,6 +28,7 @@ namespace VelraTor.Tests
         public void J06_LastPage_StopsLoadMore_UntilARefresh()
         {
             Abrir(Demo);
+            Mostra("list ListView: 10 rows");
             Do("scroll");
             Do("scroll");
             Mostra("list ListView: 24 rows"); // the Ponta Grossa store, 100 km away, never shows

@@ -45,6 +45,7 @@ namespace VelraTor.Tests
         {
             Environment.SetEnvironmentVariable("DEVICE_ADDRESS", null);
             Abrir(Demo);
+            Mostra("list ListView: 10 rows");
             Do("scroll");
             Do("tap Filtrar");
             Assert.DoesNotContain("Curitiba", Phone.Screen());

@@ -13,7 +13,7 @@ namespace VelraTor.Tests
             Abrir(Demo, () => { SettingsManager.Set(SettingsKey.NomeUsuario, "Ana"); SettingsManager.Set(SettingsKey.FotoUsuario, foto); }); // as the sign-in left them
             var menu = Do("tap menu");
             Assert.Contains($"[picture {foto} Ana Curitiba, PR Meus dados]", menu);
-            Assert.Contains("· Notificações | 2", menu);
+            Mostra("· Notificações | 2"); // once the count arrives
             Assert.Equal(foto, Phone.OnMain(() => ((MainMasterDetailPageViewModel)Phone.App.MainPage.BindingContext).FotoUsuario));
             Do("back"); // closes the menu
 
