@@ -8,6 +8,7 @@ using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
 using VelraTor.Core;
+using VelraTor.Core.Extensions;
 using VelraTor.Core.Models;
 
 namespace VelraTor.Api;
@@ -17,7 +18,7 @@ public sealed class ApiServer : IAsyncDisposable
     private const int PorPagina = 10;
     private const int DiasCupom = 7;
     /// <summary>How long a new token lasts: API_TOKEN_SECONDS (environment) seconds, else 30 days.</summary>
-    private static TimeSpan DuracaoToken => int.TryParse(Environment.GetEnvironmentVariable("API_TOKEN_SECONDS"), out var s)
+    private static readonly TimeSpan DuracaoToken = int.TryParse(Environment.GetEnvironmentVariable("API_TOKEN_SECONDS"), out var s)
         ? TimeSpan.FromSeconds(s) : TimeSpan.FromDays(30);
     private static readonly JsonSerializerSettings Formato = new() { NullValueHandling = NullValueHandling.Ignore };
 
@@ -458,8 +459,7 @@ public sealed class ApiServer : IAsyncDisposable
         return 2 * 6371 * Math.Asin(Math.Sqrt(a));
     }
 
-    private static string SemAcento(string texto) =>
-        new(texto.ToLowerInvariant().Select(c => "áàâãäéèêëíìîïóòôõöúùûüç".IndexOf(c) is var i and >= 0 ? "aaaaaeeeeiiiiooooouuuuc"[i] : c).ToArray());
+    private static string SemAcento(string texto) => texto.ToLowerInvariant().RemoverAcentos();
 
     private static string Digitos(string texto) => new((texto ?? "").Where(char.IsAsciiDigit).ToArray());
 

@@ -1,3 +1,7 @@
+using System.Globalization;
+using System.Linq;
+using System.Text;
+
 namespace VelraTor.Core.Extensions
 {
     public static class StringUtils
@@ -15,5 +19,13 @@ namespace VelraTor.Core.Extensions
 
             return  str.Substring(0, 1).ToLower() + str.Substring(1);
         }
+
+        /// <summary>
+        /// The text without its accents: "São Paulo" becomes "Sao Paulo".
+        /// </summary>
+        public static string RemoverAcentos(this string str) =>
+            new string(str.Normalize(NormalizationForm.FormD)
+                .Where(c => CharUnicodeInfo.GetUnicodeCategory(c) != UnicodeCategory.NonSpacingMark)
+                .ToArray());
     }
 }

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using System.Linq;
+using VelraTor.Core.Extensions;
 
 namespace VelraTor.Core.Services
 {
@@ -9,9 +9,6 @@ namespace VelraTor.Core.Services
     /// </summary>
     public class UFService : IUFService
     {
-        private const string ComAcento = "áàâãäéèêëíìîïóòôõöúùûüç";
-        private const string SemAcento = "aaaaaeeeeiiiiooooouuuuc";
-
         private static readonly Dictionary<string, string> Siglas = new Dictionary<string, string>
         {
             { "acre", "AC" }, { "alagoas", "AL" }, { "amapa", "AP" }, { "amazonas", "AM" },
@@ -33,9 +30,7 @@ namespace VelraTor.Core.Services
                 return null;
             }
 
-            var chave = new string(desc.Trim().ToLowerInvariant()
-                .Select(c => ComAcento.IndexOf(c) is var i && i >= 0 ? SemAcento[i] : c)
-                .ToArray());
+            var chave = desc.Trim().ToLowerInvariant().RemoverAcentos();
 
             return Siglas.TryGetValue(chave, out var sigla) ? sigla : null;
         }

@@ -1,6 +1,5 @@
-using System.Globalization;
-using System.Text;
 using System.Text.RegularExpressions;
+using VelraTor.Core.Extensions;
 
 namespace VelraTor.Controls.Extensions
 {
@@ -12,16 +11,7 @@ namespace VelraTor.Controls.Extensions
         /// </summary>
         public static string GenerateSlug(this string text)
         {
-            var semAcento = new StringBuilder();
-            foreach (char c in text.Normalize(NormalizationForm.FormD))
-            {
-                if (CharUnicodeInfo.GetUnicodeCategory(c) != UnicodeCategory.NonSpacingMark)
-                {
-                    semAcento.Append(c);
-                }
-            }
-
-            string slug = Regex.Replace(semAcento.ToString().ToLowerInvariant(), "[^a-z0-9]+", "-");
+            string slug = Regex.Replace(text.RemoverAcentos().ToLowerInvariant(), "[^a-z0-9]+", "-");
             return slug.Trim('-');
         }
     }
