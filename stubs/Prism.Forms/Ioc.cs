@@ -19,7 +19,6 @@ namespace Prism.Ioc
     public interface IContainerRegistry
     {
         void Register<TFrom, TTo>() where TTo : TFrom;
-        void Register<T>();
         void RegisterSingleton<TFrom, TTo>() where TTo : TFrom;
         void RegisterSingleton<T>();
         void RegisterInstance<T>(T instance);
@@ -64,7 +63,6 @@ namespace Prism.Ioc
             registry as SimpleContainer ?? throw new NotSupportedException("RegisterForNavigation needs the PrismApplication's container.");
 
         public void Register<TFrom, TTo>() where TTo : TFrom => Add(typeof(TFrom), typeof(TTo), false);
-        public void Register<T>() => Add(typeof(T), typeof(T), false);
         public void RegisterSingleton<TFrom, TTo>() where TTo : TFrom => Add(typeof(TFrom), typeof(TTo), true);
         public void RegisterSingleton<T>() => Add(typeof(T), typeof(T), true);
 

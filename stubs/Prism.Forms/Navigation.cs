@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using System.Threading.Tasks;
 
 namespace Prism.Navigation
@@ -66,24 +65,18 @@ namespace Prism.Navigation
             var value = this[key];
             if (value == null) return default(T);
             if (value is T typed) return typed;
-
-            var target = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
-            if (target.GetTypeInfo().IsEnum)
-            {
-                return (T)(value is string text ? Enum.Parse(target, text, true) : Enum.ToObject(target, value));
-            }
-            return (T)Convert.ChangeType(value, target, CultureInfo.InvariantCulture);
+            return (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
         }
 
         /// <summary>Adds "x=1&amp;y=a%20b" as x = "1", y = "a b".</summary>
-        internal void AddQuery(string query)
+        internal static void AddQuery(INavigationParameters target, string query)
         {
             foreach (var pair in query.Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 var equals = pair.IndexOf('=');
                 var key = equals < 0 ? pair : pair.Substring(0, equals);
                 var value = equals < 0 ? string.Empty : pair.Substring(equals + 1);
-                Add(Uri.UnescapeDataString(key), Uri.UnescapeDataString(value));
+                target.Add(Uri.UnescapeDataString(key), Uri.UnescapeDataString(value));
             }
         }
 

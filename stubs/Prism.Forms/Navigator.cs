@@ -55,12 +55,7 @@ namespace Prism.Navigation
         {
             var question = uri.IndexOf('?');
             var path = question < 0 ? uri : uri.Substring(0, question);
-            if (question >= 0)
-            {
-                var query = new NavigationParameters();
-                query.AddQuery(uri.Substring(question + 1));
-                foreach (var entry in query) parameters.Add(entry.Key, entry.Value);
-            }
+            if (question >= 0) NavigationParameters.AddQuery(parameters, uri.Substring(question + 1));
             var names = path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
             if (names.Length == 0) throw new ArgumentException($"No page named in '{uri}'.", nameof(uri));
 
@@ -71,9 +66,9 @@ namespace Prism.Navigation
                 return;
             }
 
-            from = from ?? PageUtilities.GetCurrentPage(main);
-            if (!IsShown(from)) return; // a page already taken off the app navigates nowhere
             var leaving = PageUtilities.GetCurrentPage(main);
+            from = from ?? leaving;
+            if (!IsShown(from)) return; // a page already taken off the app navigates nowhere
             var created = new List<Page>();
             var host = Host(from);
 
@@ -143,9 +138,7 @@ namespace Prism.Navigation
                 {
                     var modal = modals[modals.Count - 1];
                     gone.Add(modal);
-                    _ownPops.Add(modal);
-                    try { await old.Navigation.PopModalAsync(false); }
-                    finally { _ownPops.Remove(modal); }
+                    await PopOwnAsync(modal, () => old.Navigation.PopModalAsync(false));
                     modals = old.Navigation.ModalStack;
                 }
                 gone.Add(old);
@@ -165,14 +158,19 @@ namespace Prism.Navigation
         /// </summary>
         private static async Task ShownAsync() => await Task.Yield();
 
-        private async Task PopAsync(Page gone, INavigationParameters parameters, Func<Task<Page>> pop)
+        private async Task PopAsync(Page gone, INavigationParameters parameters, Func<Task> pop)
         {
             NavigatedFrom(PageUtilities.Innermost(gone), parameters);
+            await PopOwnAsync(gone, pop);
+            AfterPop(gone, parameters);
+        }
+
+        /// <summary>A pop this navigator makes itself, which OnPoppedElsewhere leaves alone.</summary>
+        private async Task PopOwnAsync(Page gone, Func<Task> pop)
+        {
             _ownPops.Add(gone);
             try { await pop(); }
             finally { _ownPops.Remove(gone); }
-            Destroy(gone);
-            NavigatedTo(PageUtilities.GetCurrentPage(Application.Current.MainPage), parameters);
         }
 
         private void OnPoppedElsewhere(Page gone)
@@ -180,6 +178,11 @@ namespace Prism.Navigation
             if (_ownPops.Contains(gone)) return;
             var parameters = new NavigationParameters();
             NavigatedFrom(PageUtilities.Innermost(gone), parameters);
+            AfterPop(gone, parameters);
+        }
+
+        private void AfterPop(Page gone, INavigationParameters parameters)
+        {
             Destroy(gone);
             NavigatedTo(PageUtilities.GetCurrentPage(Application.Current.MainPage), parameters);
         }

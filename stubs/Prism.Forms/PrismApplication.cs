@@ -12,7 +12,7 @@ namespace Prism.DryIoc
     {
         /// <summary>
         /// Creates the container with the app-wide services (one IEventAggregator,
-        /// IPageDialogService, INavigationService, the container itself), runs the platform's
+        /// IPageDialogService, INavigationService), runs the platform's
         /// RegisterTypes, then the app's, then OnInitialized. The subclass's constructor body runs
         /// after all of this.
         /// </summary>
@@ -23,8 +23,6 @@ namespace Prism.DryIoc
             Navigator = new Navigator(container, this);
             NavigationService = Navigator.For(null);
 
-            container.RegisterInstance<IContainerProvider>(container);
-            container.RegisterInstance<IContainerRegistry>(container);
             container.RegisterSingleton<IEventAggregator, EventAggregator>();
             container.RegisterSingleton<IPageDialogService, PageDialogService>();
             container.RegisterInstance(NavigationService);

@@ -11,14 +11,12 @@ namespace Prism.Common
     public static class PageUtilities
     {
         /// <summary>
-        /// The page on top: the top of Application.Current.MainPage's modal stack if any (else
-        /// mainPage), then down through MasterDetailPage.Detail, NavigationPage.CurrentPage and
+        /// The page on top: the top of mainPage's modal stack if any (else mainPage), then down through MasterDetailPage.Detail, NavigationPage.CurrentPage and
         /// TabbedPage.CurrentPage.
         /// </summary>
         public static Page GetCurrentPage(Page mainPage)
         {
-            var appMain = Application.Current?.MainPage;
-            var top = appMain?.Navigation.ModalStack.LastOrDefault() ?? mainPage;
+            var top = mainPage?.Navigation.ModalStack.LastOrDefault() ?? mainPage;
             return Innermost(top);
         }
 

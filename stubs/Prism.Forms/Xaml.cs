@@ -87,17 +87,12 @@ namespace Prism.Behaviors
             if (command == null) return;
 
             var parameter = CommandParameter;
-            if (parameter == null && EventArgsParameterPath is string path)
+            if (parameter == null)
             {
                 parameter = e;
-                foreach (var property in path.Split('.'))
-                {
-                    parameter = parameter?.GetType().GetRuntimeProperty(property)?.GetValue(parameter);
-                }
-            }
-            else if (parameter == null)
-            {
-                parameter = e;
+                if (EventArgsParameterPath is string path)
+                    foreach (var property in path.Split('.'))
+                        parameter = parameter?.GetType().GetRuntimeProperty(property)?.GetValue(parameter);
             }
 
             if (command.CanExecute(parameter)) command.Execute(parameter);
@@ -148,7 +143,7 @@ namespace Prism.Navigation.Xaml
                 var element = _target;
                 while (element != null && !(element is Page)) element = element.Parent;
 
-                var service = element is Page page ? app.Navigator.For(page) : app.NavigationService;
+                var service = app.Navigator.For(element as Page);
                 await service.NavigateAsync(_name, parameter as INavigationParameters);
             }
         }
