@@ -26,14 +26,14 @@ public sealed class ApiServer : IAsyncDisposable
     /// <summary>One request at a time, so handlers need no locks over Data.</summary>
     private readonly SemaphoreSlim _vez = new(1, 1);
 
-    private ApiServer(string[] args, string url)
+    private ApiServer(string[] args, string url, ApiData data = null)
     {
         var builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args, ContentRootPath = AppContext.BaseDirectory });
         builder.Logging.SetMinimumLevel(LogLevel.Warning);
         builder.WebHost.UseUrls(url ?? builder.Configuration["urls"] ?? "http://127.0.0.1:5080");
 
         _app = builder.Build();
-        Data = ApiData.Load(Path.Combine(AppContext.BaseDirectory, "seed.json"));
+        Data = data ?? ApiData.Load(Path.Combine(AppContext.BaseDirectory, "seed.json"));
 
         _app.Use(async (context, next) =>
         {
@@ -50,9 +50,10 @@ public sealed class ApiServer : IAsyncDisposable
     /// <summary>The API URL clients use as BaseAddress, such as "http://127.0.0.1:5080/api/".</summary>
     public string BaseUrl => _app.Urls.First().TrimEnd('/') + "/api/";
 
-    public static async Task<ApiServer> StartAsync(int port = 0)
+    /// <summary>data: what to serve, such as a stopped server's (a network failure in a test); else seed.json.</summary>
+    public static async Task<ApiServer> StartAsync(int port = 0, ApiData data = null)
     {
-        var server = new ApiServer(Array.Empty<string>(), $"http://127.0.0.1:{port}");
+        var server = new ApiServer(Array.Empty<string>(), $"http://127.0.0.1:{port}", data);
         await server._app.StartAsync();
         return server;
     }

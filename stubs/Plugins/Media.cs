@@ -1,5 +1,6 @@
 // Stand-in for the Xam.Plugin.Media package (Plugin.Media): the camera and the gallery hand back
-// the file at DEVICE_PHOTO, read at each call (unset: the user cancels, null).
+// the file at DEVICE_PHOTO, read at each call (unset: the user cancels, null); with
+// DEVICE_PERMISSION=denied the user refused them and the call throws.
 using System;
 using System.Threading.Tasks;
 using Plugin.Media.Abstractions;
@@ -47,6 +48,8 @@ namespace Plugin.Media
 
         private static MediaFile Photo()
         {
+            if (string.Equals(Environment.GetEnvironmentVariable("DEVICE_PERMISSION")?.Trim(), "denied", StringComparison.OrdinalIgnoreCase))
+                throw new UnauthorizedAccessException("The user denied the camera and photos permission.");
             var path = Environment.GetEnvironmentVariable("DEVICE_PHOTO");
             return string.IsNullOrEmpty(path) ? null : new MediaFile(path);
         }

@@ -1,5 +1,6 @@
 using VelraTor.Consumidor;
 using VelraTor.Consumidor.Views;
+using Xamarin.Forms;
 using Xunit;
 
 namespace VelraTor.Tests
@@ -31,6 +32,20 @@ namespace VelraTor.Tests
             Abrir(Demo, () => App.NotificationOpened = true);
             Em<NotificacoesPage>();
             Mostra("Carla comentou em Café espresso duplo");
+        }
+
+        [Fact]
+        public void J01_LeftAndBackWithinASlide_TheCarouselMovesOnceAnInterval()
+        {
+            Abrir();
+            var home = Em<HomePage>();
+            Do("tap Entrar");
+            Do("back");
+            Em<HomePage>();
+            var slides = Phone.OnMain(() => home.FindByName<CarouselView>("Slides"));
+            var antes = Phone.OnMain(() => slides.Position);
+            System.Threading.Thread.Sleep(5500);
+            Assert.Equal((antes + 1) % 4, Phone.OnMain(() => slides.Position));
         }
     }
 }

@@ -60,5 +60,19 @@ namespace VelraTor.Tests
             Do("refresh");
             Primeira("o1a.jpg | Café espresso duplo"); // closest first again
         }
+
+        [Fact]
+        public void J07_SortAndDistanceChangedThenClosed_LeaveTheListsCriteria()
+        {
+            Abrir(Demo);
+            Mostra("list ListView: 10 rows");
+            Do("tap Filtrar");
+            Do("type slider 1");
+            Do("tap Maior preço");
+            Do("tap Fechar");
+            Do("refresh");
+            Mostra("list ListView: 10 rows");
+            Primeira("o1a.jpg | Café espresso duplo");
+        }
     }
 }

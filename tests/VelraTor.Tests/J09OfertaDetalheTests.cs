@@ -54,5 +54,17 @@ namespace VelraTor.Tests
             Assert.Equal(2, Alertas.Count(a => a == Removida));
             Em<OfertasPage>();
         }
+
+        [Fact]
+        public void J09_AnOfferWithoutNormalPrice_ShowsNoDiscount()
+        {
+            Server.Data.Oferta(1).PrecoNormal = 0;
+            Abrir(Demo);
+            Mostra("Café espresso duplo | Café Curitibano | De R$ 0,00 | Por R$ 6,50 | 0% OFF");
+            Do("tap Café espresso duplo");
+            Em<OfertaDetailPage>();
+            Mostra("0% OFF");
+            Assert.Empty(Phone.Errors);
+        }
     }
 }

@@ -50,5 +50,18 @@ namespace VelraTor.Tests
             Mostra("· Bruno | Recomendo o pão de queijo junto.");
             Mostra("list -: 10 rows");
         }
+
+        [Fact]
+        public void J10_APageThatFailed_IsAskedForAgainOnTheNextScroll()
+        {
+            Abrir(Demo);
+            Do("tap Café espresso duplo");
+            Do("tap Comentários");
+            Mostra("list -: 10 rows");
+            SemRede(() => Do("scroll"));
+            Alertou("Não foi possível completar a operação.");
+            Do("scroll");
+            Mostra("list -: 14 rows");
+        }
     }
 }

@@ -7,12 +7,17 @@ namespace VelraTor.Tests
 {
     public class J14LojasTests : PhoneTest
     {
+        /// <summary>Eight stores in São Paulo, far from the phone in Curitiba: twelve in all, two pages.</summary>
+        private void LojasPaulistas()
+        {
+            foreach (var i in Enumerable.Range(1, 8))
+                Server.Data.Empresas.Add(new Empresa { ID = 10 + i, Nome = "Loja Paulista " + i, Latitude = -23.55, Longitude = -46.63 - i / 100.0 });
+        }
+
         [Fact]
         public void J14_StoresByDistance_FollowToggles_FavouritesOnlyFollowed_Paging_AndBackKeepsFavourites()
         {
-            // Eight stores in São Paulo, far from the phone in Curitiba: twelve in all, two pages.
-            foreach (var i in Enumerable.Range(1, 8))
-                Server.Data.Empresas.Add(new Empresa { ID = 10 + i, Nome = "Loja Paulista " + i, Latitude = -23.55, Longitude = -46.63 - i / 100.0 });
+            LojasPaulistas();
             Abrir(Demo);
             Do("tap md-store");
             Em<StoreListPage>();
@@ -35,6 +40,19 @@ namespace VelraTor.Tests
             Do("tap Bazar Batel");
             Em<StoreDetailsPage>();
             Assert.Contains("== StoreListPage \"Lojas preferidas\" ==\nlist -: 1 rows\n  · picture https://mellanex.example/img/loja2.png | Bazar Batel", Do("back").Replace("\r", ""));
+        }
+
+        [Fact]
+        public void J14_APageThatFailed_IsAskedForAgainOnTheNextScroll()
+        {
+            LojasPaulistas();
+            Abrir(Demo);
+            Do("tap md-store");
+            Mostra("list -: 10 rows");
+            SemRede(() => Do("scroll"));
+            Alertou("Não foi possível completar a operação.");
+            Do("scroll");
+            Mostra("list -: 12 rows");
         }
     }
 }

@@ -1,5 +1,6 @@
 using System.Linq;
 using VelraTor.Api;
+using VelraTor.Consumidor.ViewModels;
 using VelraTor.Consumidor.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
@@ -9,6 +10,14 @@ namespace VelraTor.Tests
 {
     public class J15LojaTests : PhoneTest
     {
+        /// <summary>More offers of Bazar Batel (store 2), which has eight.</summary>
+        private void NovasOfertas(int quantas)
+        {
+            foreach (var i in Enumerable.Range(1, quantas))
+                Server.Data.Ofertas.Add(new OfertaRow { Id = ApiData.NovoId(Server.Data.Ofertas, o => o.Id), EmpresaId = 2, Titulo = "Novidade " + i,
+                    PrecoNormal = 20, PrecoPromocional = 15, QtdeEstoque = 5, CreatedAt = System.DateTime.UtcNow });
+        }
+
         [Fact]
         public void J15_StorePage_HeaderFollowShare_AndItsOffersFollowersAboutAndLocationTabs()
         {
@@ -78,6 +87,29 @@ namespace VelraTor.Tests
                 Mostra(texto);
                 Do("back");
             }
+        }
+
+        [Fact]
+        public void J15_ATabTappedWhileAnotherLoads_ShowsItsRows_AndARefreshAfterTheLastPageLoadsMoreAgain()
+        {
+            Abrir(Demo);
+            Do("tap md-store");
+            Do("tap Bazar Batel");
+            Em<StoreDetailsPage>();
+            Mostra("list ListView: 8 rows");
+            // The offers are still on their way when Seguidores is tapped.
+            var vm = Vm<StoreDetailsPageViewModel>();
+            Phone.OnMain(() => { vm.RefreshCommand.Execute(); vm.ChangePageCommand.Execute("2"); });
+            Phone.WaitQuiet();
+            Mostra("list ListView: 2 rows" + System.Environment.NewLine);
+
+            Do("tap Ofertas");
+            Do("scroll"); // no page after the first
+            NovasOfertas(12);
+            Do("refresh");
+            Mostra("list ListView: 10 rows");
+            Do("scroll");
+            Mostra("list ListView: 20 rows");
         }
     }
 }

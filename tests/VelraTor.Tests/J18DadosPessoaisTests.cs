@@ -60,5 +60,29 @@ namespace VelraTor.Tests
             Assert.True(DemoNoServidor.SenhaConfere(DemoSenha));
             Assert.DoesNotContain(Alertas, a => a.Contains("Dados atualizados"));
         }
+
+        [Fact]
+        public void J18_ASecondPickCancelled_KeepsTheFirstPhoto_ARefusedCameraAlerts()
+        {
+            var foto = Path.GetTempFileName();
+            File.WriteAllBytes(foto, new byte[] { 1, 2, 3 });
+            Environment.SetEnvironmentVariable("DEVICE_PHOTO", foto);
+            AbrirMeusDados();
+            Do("choose Galeria de fotos");
+            Do("tap Alterar foto");
+            Environment.SetEnvironmentVariable("DEVICE_PHOTO", null);
+            Do("choose Galeria de fotos");
+            Do("tap Alterar foto"); // the gallery closed without a pick
+            Do("tap Salvar");
+            Alertou("Dados atualizados com sucesso!");
+            Assert.Equal(new byte[] { 1, 2, 3 }, Server.Data.Arquivos[DemoNoServidor.PhotoUrl.Split('/').Last()].Bytes);
+
+            Environment.SetEnvironmentVariable("DEVICE_PERMISSION", "denied");
+            Do("choose Tirar foto");
+            Do("tap Alterar foto");
+            Alertou("Não foi possível completar a operação.");
+            Assert.Empty(Phone.Errors);
+            File.Delete(foto);
+        }
     }
 }

@@ -63,6 +63,18 @@ namespace VelraTor.Tests
 
         protected string Do(string line) => Phone.Do(line);
 
+        /// <summary>
+        /// The network fails while act runs: the server stops, then serves the same data (the
+        /// session too) on its address again.
+        /// </summary>
+        protected void SemRede(Action act)
+        {
+            var porta = new Uri(Server.BaseUrl).Port;
+            Server.DisposeAsync().AsTask().GetAwaiter().GetResult();
+            act();
+            Server = ApiServer.StartAsync(porta, Server.Data).GetAwaiter().GetResult();
+        }
+
         /// <summary>The page on top, once it is of type T (waits for it).</summary>
         protected T Em<T>() where T : Page
         {

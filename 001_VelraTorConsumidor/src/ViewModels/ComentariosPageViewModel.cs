@@ -138,6 +138,8 @@ namespace VelraTor.Consumidor.ViewModels
                 }
                 catch (Exception ex)
                 {                    
+                    // The failed page is asked for again on the next scroll.
+                    _page--;
                     Crashes.TrackError(ex);
                     await ShowError();
                 }

@@ -152,14 +152,26 @@ namespace VelraTor.Consumidor.ViewModels
             if (parameters.ContainsKey("oferta_id"))
             {
                 var ofertaId = Convert.ToInt32(parameters["oferta_id"]);
-                Oferta = await this._ofertaService.Carregar(ofertaId);
-                Cupom = await App.Instance.Container.Resolve<ICupomService>().Carregar(ofertaId);
+                try
+                {
+                    Oferta = await this._ofertaService.Carregar(ofertaId);
+                    Cupom = await App.Instance.Container.Resolve<ICupomService>().Carregar(ofertaId);
+                }
+                catch (Exception ex)
+                {
+                    Crashes.TrackError(ex);
+                    Log(ex.Message, "OnNavigatedTo");
+                    await ShowError("Não foi possível obter os dados da oferta");
+                    return;
+                }
             }
             else
             {
                 Cupom = (Cupom)parameters["cupom"];
-                await CarregarDadosOferta();
             }
+
+            // Both paths then load the offer with its store, for the address, phones and map.
+            await CarregarDadosOferta();
 
             // Dates use day-first dd/MM/yyyy format. The code is upper-cased, so "ab12" becomes
             // "Cód: AB12".

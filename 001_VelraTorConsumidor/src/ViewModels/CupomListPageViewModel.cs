@@ -32,7 +32,7 @@ namespace VelraTor.Consumidor.ViewModels
         /// initial values match the default "ativos" filter.
         /// </summary>
         private Color _headerColor1 = (Color)App.Instance.Resources["Blue"];
-        private Color _headerColor2;
+        private Color _headerColor2 = Color.White;
         private IEventAggregator _eventAggregator;
         private ICupomService _cupomService;
         private bool _emptyResult;
@@ -154,12 +154,13 @@ namespace VelraTor.Consumidor.ViewModels
         } 
 
         /// <summary>
-        /// Always restarts at page 1.
+        /// Always restarts at page 1. A tab chosen while it ran is loaded once it ends.
         /// </summary>
         private async Task ExecuteRefresh()
         {
             if (IsBusy) return;
             Busy();            
+            var filtro = _filter;
 
             try
             {
@@ -195,6 +196,8 @@ namespace VelraTor.Consumidor.ViewModels
             {
                 NotBusy();
             }
+
+            if (filtro != _filter) await ExecuteRefresh();
         }
 
         private async void ExecuteLoadMore(Cupom item)
@@ -205,6 +208,7 @@ namespace VelraTor.Consumidor.ViewModels
             if (item != Items[Items.Count - 1]) return;
 
             Busy();
+            var filtro = _filter;
 
             try
             {                
@@ -228,6 +232,9 @@ namespace VelraTor.Consumidor.ViewModels
             }
 
             NotBusy();
+
+            // The tab changed while this page loaded: the new tab's list replaces it.
+            if (filtro != _filter) await ExecuteRefresh();
         }
 
         private async void ExecuteViewItem(Cupom item)

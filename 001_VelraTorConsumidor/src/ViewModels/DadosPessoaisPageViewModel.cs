@@ -82,6 +82,7 @@ namespace VelraTor.Consumidor.ViewModels
             }
 
             Busy();
+            bool logout = false;
 
             try
             {
@@ -90,13 +91,15 @@ namespace VelraTor.Consumidor.ViewModels
                 await _userService.Atualizar(Nome, Sobrenome, Email, _alterarSenha ? Senha : null, null);
 
                 // If the e-mail differs from the stored one, the session is ended. This is
-                // published only after the success alert has been shown.
-                bool logout = Email != SettingsManager.Get("email_usuario");
+                // published only after the alert has been shown, the error alert too when only
+                // the photo failed.
+                logout = Email != SettingsManager.Get("email_usuario");
 
                 _eventAggregator.GetEvent<NomeUsuarioAlterado>().Publish(Nome);
 
                 // The avatar is uploaded after the profile update. If the upload throws, the other
-                // fields are already saved and the error path runs.
+                // fields are already saved and the error path runs, ending a session whose e-mail
+                // changed.
                 string photoPath = await SalvarAvatar();
                 if (photoPath != null)
                 {
@@ -114,6 +117,11 @@ namespace VelraTor.Consumidor.ViewModels
             {
                 Crashes.TrackError(e);
                 await ShowError();
+
+                if (logout)
+                {
+                    _eventAggregator.GetEvent<Logout>().Publish(true);
+                }
             }
 
             NotBusy();
@@ -156,17 +164,27 @@ namespace VelraTor.Consumidor.ViewModels
                 return;
             }
 
-            // The media plugin is initialised before its camera and gallery capability flags are
-            // read.
-            await CrossMedia.Current.Initialize();
+            try
+            {
+                // The media plugin is initialised before its camera and gallery capability flags
+                // are read.
+                await CrossMedia.Current.Initialize();
 
-            if (choice == "Tirar foto")
-            {
-                _fotoPath = await TakePhotoAsync();
+                // A cancelled camera or gallery keeps the photo picked before.
+                if (choice == "Tirar foto")
+                {
+                    _fotoPath = await TakePhotoAsync() ?? _fotoPath;
+                }
+                else if (choice == "Galeria de fotos")
+                {
+                    _fotoPath = await PickPhotoAsync() ?? _fotoPath;
+                }
             }
-            else if (choice == "Galeria de fotos")
+            catch (Exception e)
             {
-                _fotoPath = await PickPhotoAsync();
+                // Such as a camera or gallery permission the user refused.
+                Crashes.TrackError(e);
+                await ShowError();
             }
 
             // The preview shows the local copy until the profile is saved.

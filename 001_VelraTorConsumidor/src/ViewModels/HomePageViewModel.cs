@@ -16,7 +16,7 @@ namespace VelraTor.Consumidor.ViewModels
     /// Landing screen with the intro slides and entry points for e-mail login, registration and
     /// Facebook login.
     /// </summary>
-    public class HomePageViewModel : ViewModelBase
+    public class HomePageViewModel : ViewModelBase, IDestructible
     {
         /// <summary>
         /// This flag guards only the login and registration navigation. The Facebook handlers use
@@ -62,8 +62,8 @@ namespace VelraTor.Consumidor.ViewModels
                 HomeSlide.Create("Slide4.jpg", "ico_heart.png", "Economize, siga,\ncurta e compartilhe!")
             };
 
-            // App keeps these callbacks pointing at this instance. They are cleared only after a
-            // successful Facebook login.
+            // App keeps these callbacks pointing at this instance. They are cleared after a
+            // successful Facebook login, or when this page is left for good.
             App.PostSuccessFacebookAction = FacebookLoginSuccess;
             App.PostErrorFacebookAction = FacebookLoginError;
         }
@@ -190,6 +190,15 @@ namespace VelraTor.Consumidor.ViewModels
         private async void FacebookLoginError(string error)
         {
             await PageDialogService.DisplayAlertAsync("Login Facebook", error, "OK");
+        }
+
+        /// <summary>
+        /// Callbacks that a newer landing page has taken over are left to it.
+        /// </summary>
+        public void Destroy()
+        {
+            if (App.PostSuccessFacebookAction == (Action<FbData>)FacebookLoginSuccess) App.PostSuccessFacebookAction = null;
+            if (App.PostErrorFacebookAction == (Action<string>)FacebookLoginError) App.PostErrorFacebookAction = null;
         }
     }
 

@@ -86,11 +86,11 @@ namespace VelraTor.Consumidor.ViewModels
 
         public async void OnNavigatedTo(INavigationParameters parameters)
         {
-            await Carregar();
-
-            // Subscribes only after the first load completes, so events published before this
-            // point are not handled here.
+            // Subscribes before the first load, so leaving the page while it loads still
+            // unsubscribes.
             _eventAggregator.GetEvent<NewUserNotification>().Subscribe(OnNewUserNotification);
+
+            await Carregar();
         }
         #endregion
 

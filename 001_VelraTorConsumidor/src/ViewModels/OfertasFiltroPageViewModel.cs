@@ -156,8 +156,9 @@ namespace VelraTor.Consumidor.ViewModels
 		public void OnNavigatedTo(INavigationParameters parameters)
 		{
 			// Without a "filter" parameter, a fresh OfertaSearchParam with its default sort and
-			// distance is used.
-			SearchParams = parameters.GetValue<OfertaSearchParam>("filter");
+			// distance is used. The list page's one is copied, so closing without applying leaves
+			// it as it was.
+			SearchParams = parameters.GetValue<OfertaSearchParam>("filter")?.Copia();
 
 			if(SearchParams == null) {
 				SearchParams = new OfertaSearchParam();

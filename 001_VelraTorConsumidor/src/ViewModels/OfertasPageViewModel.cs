@@ -242,6 +242,10 @@ namespace VelraTor.Consumidor.ViewModels
 
 				var resultado = await _ofertaService.CarregarPaginado(SearchParams);
 
+				// A refresh started meanwhile put the page back to 1: this page belongs to the list
+				// it replaces.
+				if (resultado.CurrentPage != SearchParams.Page) return;
+
 				// adiciona aos itens para exibir
 				Items.AddRange(resultado.Data);
 
@@ -254,6 +258,8 @@ namespace VelraTor.Consumidor.ViewModels
 			}
 			catch (Exception e)
 			{
+				// The failed page is asked for again on the next scroll.
+				SearchParams.Page--;
 				Logger.Log(e.ToString(), Category.Exception, Priority.None);
 				Crashes.TrackError(e);
 				await ShowError();

@@ -254,6 +254,9 @@ namespace VelraTor.Consumidor.ViewModels
                     break;
 
             }
+            // A load of the tab left may still be running: the new tab's load does not wait for
+            // it, and the rows it brings are dropped.
+            IsRefreshing = false;
             RaisePropertyChanged(nameof(RefreshCommand));
             RefreshCommand.Execute();
         }
@@ -317,8 +320,11 @@ namespace VelraTor.Consumidor.ViewModels
                 var result = await _seguidorService.CarregarPaginado(_storeId, _followersPage);
                 Followers = FormatFollowersCounter(result.Total);
 
+                if (CurrentIndex != 2) return;
+
                 Items.Clear();
                 Items.AddRange(result.Data);
+                CanLoadMore = result.CurrentPage < result.LastPage;
             }
             catch (Exception e)
             {
@@ -378,12 +384,18 @@ namespace VelraTor.Consumidor.ViewModels
 
                 var result = await _seguidorService.CarregarPaginado(_storeId, _followersPage);
 
+                // Another tab's load now owns the list and IsRefreshing.
+                if (CurrentIndex != 2) return;
+
                 Items.AddRange(result.Data);
-                // Becomes false on the last page. Switching back to this tab sets it true again.
+                // Becomes false on the last page. Switching back to this tab or pulling to refresh
+                // sets it again.
                 CanLoadMore = result.CurrentPage < result.LastPage;
             }
             catch (Exception e)
             {
+                // The failed page is asked for again on the next scroll.
+                _followersPage -= 1;
                 Crashes.TrackError(e);
                 await ShowErrorAndLog(null, e.Message);
             }
@@ -405,8 +417,11 @@ namespace VelraTor.Consumidor.ViewModels
                 // A refresh also updates the header offers counter.
                 Offers = result.Total;
 
+                if (CurrentIndex != 1) return;
+
                 Items.Clear();
                 Items.AddRange(result.Data);
+                CanLoadMore = result.CurrentPage < result.LastPage;
             }
             catch (Exception e)
             {
@@ -434,11 +449,16 @@ namespace VelraTor.Consumidor.ViewModels
                 _offerSearchParams.Page += 1;
                 var result = await _ofertaService.CarregarPaginado(_offerSearchParams);
 
+                // Another tab's load now owns the list and IsRefreshing.
+                if (CurrentIndex != 1) return;
+
                 Items.AddRange(result.Data);
                 CanLoadMore = result.CurrentPage < result.LastPage;
             }
             catch (Exception e)
             {
+                // The failed page is asked for again on the next scroll.
+                _offerSearchParams.Page -= 1;
                 Crashes.TrackError(e);
                 await ShowErrorAndLog(null, e.Message);
             }

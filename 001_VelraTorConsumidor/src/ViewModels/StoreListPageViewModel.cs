@@ -127,11 +127,17 @@ namespace VelraTor.Consumidor.ViewModels
                 _page += 1;
                 var result = await _empresaService.CarregarPaginadoAsync(_page, _preferidas, _userPosition);
 
+                // A refresh started meanwhile reset _page to 1: this page belongs to the list it
+                // replaces.
+                if (result.CurrentPage != _page) return;
+
                 Items.AddRange(result.Data);
                 _canLoadMore = result.CurrentPage < result.LastPage;
             }
             catch (Exception e)
             {
+                // The failed page is asked for again on the next scroll.
+                _page -= 1;
                 Logger.Log(e.ToString(), Category.Exception, Priority.None);
                 Crashes.TrackError(e);
                 await ShowError();

@@ -42,21 +42,26 @@ namespace VelraTor.Consumidor.Views
         protected void StartSlideAnimation()
         {
             _cancellationToken = new CancellationTokenSource();
+            // Each loop reads its own token, so the source a later appearance creates does not keep
+            // it running.
+            var token = _cancellationToken.Token;
             Task.Factory.StartNew(() =>
             {
                 while (true)
                 {
-                    if (_cancellationToken.IsCancellationRequested)
+                    if (token.IsCancellationRequested)
                         break;
 
                     // Each slide is shown for SEC_PER_SLIDE seconds. With 4 slides, a full cycle
                     // takes about 16 s.
                     Task.Delay(TimeSpan.FromSeconds(SEC_PER_SLIDE)).Wait();
 
-                    // Position changes must happen on the UI thread, not this background loop.
-                    Device.BeginInvokeOnMainThread(ShowNextSlide);
+                    // Position changes must happen on the UI thread, not this background loop. A
+                    // page left during the wait shows no further slide.
+                    if (!token.IsCancellationRequested)
+                        Device.BeginInvokeOnMainThread(ShowNextSlide);
                 }
-            }, _cancellationToken.Token);
+            }, token);
         }
         private void ShowNextSlide()
         {

@@ -31,8 +31,8 @@ namespace VelraTor.Consumidor.Views
             if (Device.RuntimePlatform == Device.iOS)
             {
                 sobreMellanex.Icon = "md-info-outline";
-                termosUso.Icon = "md-lock-outline";
-                privacidade.Icon = "md-assignment";
+                termosUso.Icon = "md-assignment";
+                privacidade.Icon = "md-lock-outline";
             }
 
 			Children.Add(sobreMellanex);

@@ -86,9 +86,10 @@ namespace VelraTor.Core.Models
         /// <summary>
         /// This is the percentage off, rounded to a whole number. With a normal price of 100 and a
         /// promotional price of 80, 80 / 100 * 100 = 80, 80 - 100 = -20, and * -1 = 20. Math.Round
-        /// defaults to banker's rounding, so 12.5 becomes 12.
+        /// defaults to banker's rounding, so 12.5 becomes 12. With no normal price there is no
+        /// discount: 0.
         /// </summary>
-        public decimal Desconto =>
+        public decimal Desconto => PrecoNormal == 0 ? 0 :
             Math.Round(((PrecoPromocional / PrecoNormal * 100m) - 100m) * -1m, 0);
 
         public OfertaImagem[] Imagens { get; set; }

@@ -19,5 +19,8 @@ namespace VelraTor.Core.Services
         public double? Longitude { get; set; }
 
         public int? StoreId { get; set; }
+
+        /// <summary>A copy to change, such as on the filter screen, leaving this one as it was.</summary>
+        public OfertaSearchParam Copia() => (OfertaSearchParam)MemberwiseClone();
     }
 }
