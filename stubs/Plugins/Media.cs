@@ -4,6 +4,8 @@
 using System;
 using System.Threading.Tasks;
 using Plugin.Media.Abstractions;
+using Plugin.Permissions;
+using Plugin.Permissions.Abstractions;
 
 namespace Plugin.Media.Abstractions
 {
@@ -48,7 +50,7 @@ namespace Plugin.Media
 
         private static MediaFile Photo()
         {
-            if (string.Equals(Environment.GetEnvironmentVariable("DEVICE_PERMISSION")?.Trim(), "denied", StringComparison.OrdinalIgnoreCase))
+            if (PermissionsImplementation.Status() == PermissionStatus.Denied)
                 throw new UnauthorizedAccessException("The user denied the camera and photos permission.");
             var path = Environment.GetEnvironmentVariable("DEVICE_PHOTO");
             return string.IsNullOrEmpty(path) ? null : new MediaFile(path);

@@ -34,7 +34,8 @@ namespace Plugin.Permissions
             return Task.FromResult(results);
         }
 
-        private static PermissionStatus Status() =>
+        // The user's answer, also to the camera and gallery (Plugin.Media).
+        internal static PermissionStatus Status() =>
             string.Equals(Environment.GetEnvironmentVariable("DEVICE_PERMISSION")?.Trim(), "denied", StringComparison.OrdinalIgnoreCase)
                 ? PermissionStatus.Denied : PermissionStatus.Granted;
     }
