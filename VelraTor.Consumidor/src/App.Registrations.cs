@@ -78,7 +78,7 @@ namespace VelraTor.Consumidor
         {
             protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
             {
-                string token = SettingsManager.Get("access_token");
+                string token = SettingsManager.Get(SettingsKey.AccessToken);
                 if (!string.IsNullOrEmpty(token))
                 {
                     request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);

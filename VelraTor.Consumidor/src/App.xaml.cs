@@ -57,7 +57,7 @@ namespace VelraTor.Consumidor
             _eventAggregator = Container.Resolve<IEventAggregator>();
             RegisterGlobalEvents();
 
-            _userAccessToken = SettingsManager.Get("access_token");
+            _userAccessToken = SettingsManager.Get(SettingsKey.AccessToken);
 
             if (IsLoggedIn)
             {
@@ -102,7 +102,7 @@ namespace VelraTor.Consumidor
 
         private void CountNotifications()
         {
-            if (SettingsManager.Get("access_token", null) == null)
+            if (SettingsManager.Get(SettingsKey.AccessToken, null) == null)
             {
                 return;
             }
@@ -114,7 +114,7 @@ namespace VelraTor.Consumidor
                     var userNotificationService = Container.Resolve<IUserNotificationService>();
                     int countUnread = await userNotificationService.NaoLidas();
 
-                    SettingsManager.Set("notification_counter", countUnread.ToString());
+                    SettingsManager.Set(SettingsKey.NotificationCounter, countUnread.ToString());
                     _eventAggregator.GetEvent<UserNotificationCountUpdated>().Publish(countUnread);
                     Logger.Log($"{countUnread} notificacoes nao lidas", Category.Info, Priority.None);
 
@@ -136,15 +136,15 @@ namespace VelraTor.Consumidor
 
         public void UpdatePushToken(bool force = false)
         {
-            bool logado = SettingsManager.Get("access_token", null) != null;
-            string token = SettingsManager.Get("push_token", null);
+            bool logado = SettingsManager.Get(SettingsKey.AccessToken, null) != null;
+            string token = SettingsManager.Get(SettingsKey.PushToken, null);
 
             if (!logado || token == null)
             {
                 return;
             }
 
-            string lastUpdate = SettingsManager.Get("push_token_updated_at", null);
+            string lastUpdate = SettingsManager.Get(SettingsKey.PushTokenLastUpdate, null);
 
             if (lastUpdate != null && !force)
             {
@@ -165,7 +165,7 @@ namespace VelraTor.Consumidor
                 {
                     await userService.AtualizarPushToken(token);
 
-                    SettingsManager.Set("push_token_updated_at", DateTime.Now.ToString("O"));
+                    SettingsManager.Set(SettingsKey.PushTokenLastUpdate, DateTime.Now.ToString("O"));
                     Logger.Log("Push token atualizado no servidor", Category.Info, Priority.High);
                 }
                 catch (Exception e)
@@ -183,9 +183,9 @@ namespace VelraTor.Consumidor
 
         private static void OnLoginEfetuado(User user)
         {
-            SettingsManager.Set("menu_nome_usu", user.Name);
-            SettingsManager.Set("email_usuario", user.Email);
-            SettingsManager.Set("menu_foto_usu", user.PhotoUrl);
+            SettingsManager.Set(SettingsKey.NomeUsuario, user.Name);
+            SettingsManager.Set(SettingsKey.EmailUsuario, user.Email);
+            SettingsManager.Set(SettingsKey.FotoUsuario, user.PhotoUrl);
 
             Instance.UpdatePushToken();
             Instance.CountNotifications();

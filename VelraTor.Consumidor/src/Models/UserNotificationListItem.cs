@@ -32,7 +32,7 @@ namespace VelraTor.Consumidor.Models
 
                 // A user sender shows their own photo. Otherwise the offer's store logo is
                 // preferred, falling back to the sender photo.
-                if (Data.Remetente.Type == "user") return Data.Remetente.PhotoUrl;
+                if (Data.Remetente.Type == User.UserType) return Data.Remetente.PhotoUrl;
                 if (Data.Oferta != null) return Data.Oferta?.Empresa.LogoUrl;
 
                 return Data.Remetente.PhotoUrl;

@@ -171,7 +171,7 @@ namespace VelraTor.Consumidor.ViewModels
 
             if (token.Error == null)
             {
-                SettingsManager.Set("access_token", token.AccessToken);
+                SettingsManager.Set(SettingsKey.AccessToken, token.AccessToken);
 
                 // Como nos outros logins: o App guarda o nome e o e-mail, envia o token de push e
                 // conta as notificações.

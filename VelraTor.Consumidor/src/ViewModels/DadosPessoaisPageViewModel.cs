@@ -93,7 +93,7 @@ namespace VelraTor.Consumidor.ViewModels
                 // If the e-mail differs from the stored one, the session is ended. This is
                 // published only after the alert has been shown, the error alert too when only
                 // the photo failed.
-                logout = Email != SettingsManager.Get("email_usuario");
+                logout = Email != SettingsManager.Get(SettingsKey.EmailUsuario);
 
                 _eventAggregator.GetEvent<NomeUsuarioAlterado>().Publish(Nome);
 

@@ -141,7 +141,7 @@ namespace VelraTor.Consumidor.ViewModels
 
                 // If UpdateUserState then throws, the token stays stored but navigation does not
                 // happen.
-                SettingsManager.Set("access_token", authToken.AccessToken);
+                SettingsManager.Set(SettingsKey.AccessToken, authToken.AccessToken);
 
                 await UpdateUserState(obj);
 
@@ -152,7 +152,7 @@ namespace VelraTor.Consumidor.ViewModels
 
                 // The absolute URI replaces the navigation stack, so Back cannot return to this
                 // page.
-                await NavigationService.NavigateAsync("/MainMasterDetailPage/NavigationPage/OfertasPage");
+                await NavigationService.NavigateAsync(App.HomePagePath);
             }
             catch (Exception e)
             {

@@ -98,13 +98,13 @@ namespace VelraTor.Consumidor.ViewModels
                 AuthToken authToken = await _authService.GetToken(Email, Password);
 
                 // If loading the profile fails, this token remains stored.
-                SettingsManager.Set("access_token", authToken.AccessToken);
+                SettingsManager.Set(SettingsKey.AccessToken, authToken.AccessToken);
 
                 User user = await ObterDadosUsuario();
 
                 _eventAggregator.GetEvent<LoginEfetuado>().Publish(user);
 
-                await NavigationService.NavigateAsync("/MainMasterDetailPage/NavigationPage/OfertasPage");
+                await NavigationService.NavigateAsync(App.HomePagePath);
             }
             catch (APIInvalidCredentialsException e)
             {

@@ -56,8 +56,8 @@ namespace VelraTor.Consumidor.ViewModels
             _eventAggregator = eventAggregator;
 
             // These are restored from the values the setters persisted.
-            _nomeUsuario = SettingsManager.Get("menu_nome_usu");
-            _fotoUsuario = SettingsManager.Get("menu_foto_usu");
+            _nomeUsuario = SettingsManager.Get(SettingsKey.NomeUsuario);
+            _fotoUsuario = SettingsManager.Get(SettingsKey.FotoUsuario);
             _cidade = "";
 
             SetupMenu();
@@ -179,7 +179,7 @@ namespace VelraTor.Consumidor.ViewModels
             {
                 SetProperty(ref _fotoUsuario, value);
                 // Every change, including null, is also persisted for the next start.
-                SettingsManager.Set("menu_foto_usu", value);
+                SettingsManager.Set(SettingsKey.FotoUsuario, value);
             }
         }
 
@@ -189,7 +189,7 @@ namespace VelraTor.Consumidor.ViewModels
             set
             {
                 SetProperty(ref _nomeUsuario, value);
-                SettingsManager.Set("menu_nome_usu", value);
+                SettingsManager.Set(SettingsKey.NomeUsuario, value);
             }
         }
 

@@ -173,7 +173,7 @@ namespace VelraTor.Consumidor.ViewModels
                 try
                 {
                     var counter = await _notificacaoService.Ler(item.Data.Id);
-                    SettingsManager.Set("notification_counter", counter.ToString());
+                    SettingsManager.Set(SettingsKey.NotificationCounter, counter.ToString());
                     _eventAggregator.GetEvent<UserNotificationCountUpdated>().Publish(counter);
                     _logger.Log($"Notificação lida. (itemId={item.Data.Id})", Category.Info, Priority.None);
                 }

@@ -175,7 +175,7 @@ namespace VelraTor.Consumidor.Views
 
         private void CheckNotifications()
         {
-            var countStr = SettingsManager.Get("notification_counter", null);
+            var countStr = SettingsManager.Get(SettingsKey.NotificationCounter, null);
             if (countStr != null)
             {
                 var count = Convert.ToInt32(countStr);
