@@ -41,7 +41,7 @@ namespace VelraTor.Consumidor.ViewModels
 
             ShareCommand = new DelegateCommand(ExecuteShare);            
             ViewStoreOffersCommand = new DelegateCommand(ExecuteViewStoreOffers);
-            ViewAllOffersCommand = new DelegateCommand(ExecuteShareViewAllOffers);
+            ViewAllOffersCommand = new DelegateCommand(ExecuteViewAllOffers);
         }
 
         public Cupom Cupom
@@ -92,7 +92,7 @@ namespace VelraTor.Consumidor.ViewModels
             set => SetProperty(ref _contatoText, value);
         }
 
-        private async void ExecuteShareViewAllOffers()
+        private async void ExecuteViewAllOffers()
         {
             await NavAsyncAndReset(App.OfertasUrl);
         }

@@ -76,7 +76,7 @@ namespace VelraTor.Consumidor.ViewModels
             _eventAggregator = eventAggregator;
         }
 
-        #region INavigible
+        #region INavigatedAware
         public void OnNavigatedFrom(INavigationParameters parameters)
         {
             // Pairs with the Subscribe in OnNavigatedTo, so events that arrive while another page

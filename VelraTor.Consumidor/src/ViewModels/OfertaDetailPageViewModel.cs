@@ -253,7 +253,7 @@ namespace VelraTor.Consumidor.ViewModels
         }
         #endregion
 
-        #region INavigible
+        #region INavigatedAware
         /// <summary>
         /// Hands the store id and any search filter back to the page being returned to.
         /// </summary>

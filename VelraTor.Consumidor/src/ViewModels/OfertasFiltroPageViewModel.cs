@@ -50,10 +50,10 @@ namespace VelraTor.Consumidor.ViewModels
 			set => SetProperty(ref _city, value);
 		}
 
-		private string _recentState;
-		public string RecentState { 
-			get => _recentState; 
-			set => SetProperty(ref _recentState, value);
+		private string _closestFirstState;
+		public string ClosestFirstState { 
+			get => _closestFirstState; 
+			set => SetProperty(ref _closestFirstState, value);
 		}
 
 		private string _lowestFirstState;
@@ -128,7 +128,7 @@ namespace VelraTor.Consumidor.ViewModels
 			switch (SearchParams.OrderBy)
 			{
 				case OfertaSearchOrder.Closest:
-					RecentState = "ico_filter_closest_on.png";
+					ClosestFirstState = "ico_filter_closest_on.png";
 					LowestFirstState = "ico_filter_lowest.png";
 					HighestFirstState = "ico_filter_highest.png";
 					break;
@@ -136,13 +136,13 @@ namespace VelraTor.Consumidor.ViewModels
 				case OfertaSearchOrder.LowestPrice:
 					SearchParams.OrderBy = OfertaSearchOrder.LowestPrice;
 
-					RecentState = "ico_filter_closest.png";
+					ClosestFirstState = "ico_filter_closest.png";
 					LowestFirstState = "ico_filter_lowest_on.png";
 					HighestFirstState = "ico_filter_highest.png";
 					break;
 
 				case OfertaSearchOrder.HighestPrice:
-					RecentState = "ico_filter_closest.png";
+					ClosestFirstState = "ico_filter_closest.png";
 					LowestFirstState = "ico_filter_lowest.png";
 					HighestFirstState = "ico_filter_highest_on.png";
 					break;

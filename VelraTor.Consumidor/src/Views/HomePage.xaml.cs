@@ -12,7 +12,7 @@ namespace VelraTor.Consumidor.Views
         private const int SEC_PER_SLIDE = 4;
 
         private int _slideCount;
-        private CancellationTokenSource _cancellationToken;
+        private CancellationTokenSource _cancellationTokenSource;
 
         public HomePage()
         {
@@ -36,15 +36,15 @@ namespace VelraTor.Consumidor.Views
             base.OnDisappearing();
             // Stops the slide loop when leaving. OnAppearing creates a fresh token source and loop
             // each time.
-            _cancellationToken.Cancel();
+            _cancellationTokenSource.Cancel();
         }
 
         protected void StartSlideAnimation()
         {
-            _cancellationToken = new CancellationTokenSource();
+            _cancellationTokenSource = new CancellationTokenSource();
             // Each loop reads its own token, so the source a later appearance creates does not keep
             // it running.
-            var token = _cancellationToken.Token;
+            var token = _cancellationTokenSource.Token;
             Task.Factory.StartNew(() =>
             {
                 while (true)
