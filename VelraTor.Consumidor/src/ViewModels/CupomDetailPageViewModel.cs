@@ -5,6 +5,7 @@ using Prism.Ioc;
 using Prism.Navigation;
 using Prism.Services;
 using System;
+using System.Threading.Tasks;
 using VelraTor.Consumidor.Events;
 using VelraTor.Core.Models;
 using VelraTor.Core.Services;
@@ -184,7 +185,7 @@ namespace VelraTor.Consumidor.ViewModels
         /// before EnderecoLojaCarregado is published with the store. On failure the error is
         /// reported, logged and shown, and those texts stay unset.
         /// </summary>
-        private async System.Threading.Tasks.Task CarregarDadosOferta()
+        private async Task CarregarDadosOferta()
         {
             try
             {

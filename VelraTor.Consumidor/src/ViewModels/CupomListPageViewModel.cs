@@ -218,7 +218,7 @@ namespace VelraTor.Consumidor.ViewModels
                 
                 // Stops paging once the current page reaches the last. For example, CurrentPage 3
                 // with LastPage 3 gives false.
-                _canLoadMore = result.CurrentPage < result.LastPage ? true : false;                
+                _canLoadMore = result.CurrentPage < result.LastPage;                
             }
             catch (APIInvalidCredentialsException)
             {

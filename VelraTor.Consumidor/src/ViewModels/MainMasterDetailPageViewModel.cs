@@ -144,9 +144,8 @@ namespace VelraTor.Consumidor.ViewModels
                 // detail page. A navigation failure only shows an alert.
                 await _navigationService.NavigateAsync($"/MainMasterDetailPage/NavigationPage/{obj.Page}");
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                _ = e;
                 await _pageDialogService.DisplayAlertAsync("Ops", "Página não disponível", "OK");
             }
 

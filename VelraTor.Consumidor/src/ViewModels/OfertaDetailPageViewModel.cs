@@ -206,18 +206,14 @@ namespace VelraTor.Consumidor.ViewModels
         {
             try
             {
-                int count;
-
                 if (Oferta.Curtiu)
                 {
-                    count = await _ofertaService.Dislike(Oferta.ID);
-                    Oferta.Curtidas = count;
+                    Oferta.Curtidas = await _ofertaService.Dislike(Oferta.ID);
                     Oferta.Curtiu = false;
                 }
                 else
                 {
-                    count = await _ofertaService.Like(Oferta.ID);
-                    Oferta.Curtidas = count;
+                    Oferta.Curtidas = await _ofertaService.Like(Oferta.ID);
                     Oferta.Curtiu = true;
                 }
             }
