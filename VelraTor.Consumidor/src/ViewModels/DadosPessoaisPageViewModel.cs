@@ -100,10 +100,10 @@ namespace VelraTor.Consumidor.ViewModels
                 // The avatar is uploaded after the profile update. If the upload throws, the other
                 // fields are already saved and the error path runs, ending a session whose e-mail
                 // changed.
-                string photoPath = await SalvarAvatar();
-                if (photoPath != null)
+                string avatarUrl = await SalvarAvatar();
+                if (avatarUrl != null)
                 {
-                    _eventAggregator.GetEvent<FotoUsuarioAlterada>().Publish(photoPath);
+                    _eventAggregator.GetEvent<FotoUsuarioAlterada>().Publish(avatarUrl);
                 }
 
                 await PageDialogService.DisplayAlertAsync(null, "Dados atualizados com sucesso!", "OK");
